@@ -35,6 +35,8 @@ public class LibraryTests
     }
 
     private static string MainLog => Directory.GetFiles(Path.Combine(dir, "log"), "log-*.txt").Single();
+    private static readonly string ErrorLog = Path.Combine(dir, "log", "error.txt");
+    private static readonly string StatLog = Path.Combine(dir, "log", "stat.txt");
 
     [Fact]
     public void OrdinaryMessagesGoToTheMainLogOnly()
@@ -51,8 +53,8 @@ public class LibraryTests
         Assert.Equal(new[] { "[7, 1]: plain: Info: a", "[7, 2]: plain: InfoAlways: a", "[7, 3]: plain: Completed: Success: a",
             "[7, 4]: plain: Completed: Cancelled: a", "[7, 5]: plain: Completed: Failed: a",
             "[7, 6]: plain: Test result:  Success: a", "[7, 7]: plain: Test result: Failed: a" }, Logged(MainLog, "plain"));
-        Assert.Empty(Logged(Path.Combine(dir, "log", "error.txt"), "plain"));
-        Assert.Empty(Logged(Path.Combine(dir, "log", "stat.txt"), "plain"));
+        Assert.Empty(Logged(ErrorLog, "plain"));
+        Assert.Empty(Logged(StatLog, "plain"));
     }
 
     [Fact]
@@ -65,8 +67,8 @@ public class LibraryTests
 
         Assert.Equal(new[] { "[7, 1]: errors: Warning: a", "[7, 2]: errors: Error: UserRecoverable: a",
             "[7, 3]: errors: Error: NonRecoverable: a", "[7, 4]: errors: Error: Fatal: a" }, Logged(MainLog, "errors"));
-        Assert.Equal(Lines(MainLog).Where(l => l.Contains("errors")), Lines(Path.Combine(dir, "log", "error.txt")).Where(l => l.Contains("errors")));
-        Assert.Empty(Logged(Path.Combine(dir, "log", "stat.txt"), "errors"));
+        Assert.Equal(Lines(MainLog).Where(l => l.Contains("errors")), Lines(ErrorLog).Where(l => l.Contains("errors")));
+        Assert.Empty(Logged(StatLog, "errors"));
     }
 
     [Fact]
@@ -74,11 +76,12 @@ public class LibraryTests
     {
         log.LogStatistics(7, 1, "stats", "took 5 ms\nThread ID : 9");
 
-        string[] stat = Lines(Path.Combine(dir, "log", "stat.txt"));
-        Assert.Equal(new[] { "[7, 1]: stats: Statistic: took 5 ms" }, Logged(Path.Combine(dir, "log", "stat.txt"), "stats"));
-        Assert.Equal("Thread ID : 9", stat[Array.FindIndex(stat, l => l.Contains("stats")) + 1]);
+        string[] stat = Lines(StatLog);
+        int i = Array.FindIndex(stat, l => l.Contains(": stats: "));
+        Assert.EndsWith(": [7, 1]: stats: Statistic: took 5 ms", stat[i]);
+        Assert.Equal("Thread ID : 9", stat[i + 1]);
         Assert.Empty(Logged(MainLog, "stats"));
-        Assert.Empty(Logged(Path.Combine(dir, "log", "error.txt"), "stats"));
+        Assert.Empty(Logged(ErrorLog, "stats"));
     }
 
     [Fact]
