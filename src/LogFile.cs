@@ -80,17 +80,17 @@ namespace Zentevik.EvvaVex.Private.Services.FileLogRepository
         {
             StreamWriter writer = null;
 
-            // Rotation must come before opening, because FileMode.Create would otherwise empty the
-            // previous run's file.
-            PreserveFile();
-
             try
             {
+                // Rotation must come before opening, because FileMode.Create would otherwise empty the
+                // previous run's file.
+                PreserveFile();
+
                 Stream stream;
                 string d = Path.GetDirectoryName(fileName);
 
                 bool dirExists = true;
-                if (d != null)
+                if (!string.IsNullOrEmpty(d))
                 {
                     dirExists = Directory.Exists(d);
                 }
@@ -116,7 +116,7 @@ namespace Zentevik.EvvaVex.Private.Services.FileLogRepository
                     Console.Out.WriteLine("Logging initialize failed: directory " + d + " doesn't exist.");
                 }
             }
-            catch (IOException ioe)
+            catch (Exception ioe) when (ioe is IOException || ioe is UnauthorizedAccessException)
             {
                 if (!alreadyLoggedNotAvailableError)
                 {

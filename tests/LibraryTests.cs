@@ -96,6 +96,16 @@ public class LibraryTests
         Assert.Equal(new[] { "run 4", "run 3", "run 2", "run 1" },
             new[] { name, name + ".0", name + ".1", name + ".2" }.Select(f => Lines(f).Single()));
         Assert.False(File.Exists(name + ".3"));
+
+        // A plain file name opens in the working directory.
+        new LogFile("plain.txt", false, false, 1).AddMessage("plain");
+        Assert.Equal("plain", Lines(Path.Combine(dir, "plain.txt")).Single());
+
+        // A failed rotation leaves the log without its file and keeps the previous run's file.
+        File.Delete(name + ".0");
+        Directory.CreateDirectory(name + ".0");
+        new LogFile(name, false, false, 4).AddMessage("run 5");
+        Assert.Equal("run 4", Lines(name).Single());
     }
 
     [Fact]
