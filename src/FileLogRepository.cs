@@ -313,14 +313,14 @@ namespace Zentevik.EvvaVex.Private.Services.FileLogRepository
                     message.AppendFormat("{0,4:D} ", (msecs / TimeSpan.TicksPerMillisecond));
                 }
 
-                // The classifying characters, a single character per indication.
-                message.Append(classify);
-
                 if (showThreadName && !string.IsNullOrEmpty(threadName))
                 {
                     message.Append(threadName);
                     message.Append(colon);
                 }
+
+                // The classifying characters, a single character per indication.
+                message.Append(classify);
 
                 message.Append(description);
             }

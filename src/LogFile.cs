@@ -41,7 +41,7 @@ namespace Zentevik.EvvaVex.Private.Services.FileLogRepository
         /// </summary>
         private void PreserveFile()
         {
-            if (fileVersions <= 1) return;
+            if (fileVersions <= 1 || fileAppend) return;
 
             FileInfo version;
             for (int i = (fileVersions - 3); i > -1; i--)
