@@ -162,11 +162,9 @@ namespace Zentevik.EvvaVex.Private.Services.FileLogRepository
             // Keeps only the text after the last dot, e.g. "host.service" becomes "service". A
             // name without a dot, or with a dot only at index 0, is kept unchanged.
             int i = processName.LastIndexOf(".", StringComparison.InvariantCulture);
-            int j;
             if (i > 0)
             {
-                j = processName.Length;
-                processName = processName.Substring((i + 1), ((j - i) - 1));
+                processName = processName.Substring((i + 1), ((processName.Length - i) - 1));
             }
 
             string alias = Zentevik.EvvaVex.Private.Base.Utilities.Config.SystemConstants.ProcessAlias;
@@ -230,11 +228,10 @@ namespace Zentevik.EvvaVex.Private.Services.FileLogRepository
             // must be at least 18 characters, or Substring throws.
             String time = timeTag.Substring(0, 8) + "-" + timeTag.Substring(8, 10);
             FileInfo logInfo = new FileInfo(FLRConstants.logPath + FLRConstants.logFile);
-            int i = logInfo.FullName.Length;
 
             // Inserts the process name and start time before the extension, e.g. "log.txt" becomes
             // "log-service-1234-<time>.txt".
-            string myFile = logInfo.FullName.Substring(0, (i - logInfo.Extension.Length)) + "-" + processName + "-" + time + logInfo.Extension;
+            string myFile = logInfo.FullName.Substring(0, (logInfo.FullName.Length - logInfo.Extension.Length)) + "-" + processName + "-" + time + logInfo.Extension;
 
             // Appending implies a single file; otherwise the configured number of versions is
             // kept.
