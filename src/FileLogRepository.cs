@@ -296,18 +296,18 @@ namespace Zentevik.EvvaVex.Private.Services.FileLogRepository
 
                 if (showDeltaStartup) 
                 {
-                    long msecs = (dateTime.Ticks - firstTimeStamp);
+                    long ticks = (dateTime.Ticks - firstTimeStamp);
                     // Milliseconds since the first message, right-aligned in 6 columns. Larger
                     // values widen the field instead of being cut.
-                    message.AppendFormat("{0,6:D} ", (msecs / TimeSpan.TicksPerMillisecond));
+                    message.AppendFormat("{0,6:D} ", (ticks / TimeSpan.TicksPerMillisecond));
                 }
 
                 if (showDeltaPrevious) 
                 {
-                    long msecs = (dateTime.Ticks - previousTimeStamp);
+                    long ticks = (dateTime.Ticks - previousTimeStamp);
                     // The previous-time baseline advances only while this delta is shown.
                     previousTimeStamp = dateTime.Ticks;
-                    message.AppendFormat("{0,4:D} ", (msecs / TimeSpan.TicksPerMillisecond));
+                    message.AppendFormat("{0,4:D} ", (ticks / TimeSpan.TicksPerMillisecond));
                 }
 
                 if (showThreadName && !string.IsNullOrEmpty(threadName))
