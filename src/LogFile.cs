@@ -87,12 +87,12 @@ namespace Zentevik.EvvaVex.Private.Services.FileLogRepository
                 PreserveFile();
 
                 Stream stream;
-                string d = Path.GetDirectoryName(fileName);
+                string directory = Path.GetDirectoryName(fileName);
 
                 bool dirExists = true;
-                if (!string.IsNullOrEmpty(d))
+                if (!string.IsNullOrEmpty(directory))
                 {
-                    dirExists = Directory.Exists(d);
+                    dirExists = Directory.Exists(directory);
                 }
 
                 if (dirExists)
@@ -113,7 +113,7 @@ namespace Zentevik.EvvaVex.Private.Services.FileLogRepository
                 else if (!alreadyLoggedNotAvailableError)
                 {
                     alreadyLoggedNotAvailableError = true;
-                    Console.Out.WriteLine("Logging initialize failed: directory " + d + " doesn't exist.");
+                    Console.Out.WriteLine("Logging initialize failed: directory " + directory + " doesn't exist.");
                 }
             }
             catch (Exception ioe) when (ioe is IOException || ioe is UnauthorizedAccessException)
